@@ -32,7 +32,7 @@ namespace TaiWuFamily
         /// and the cursor stays visible and free. Returning false skips the original setter. When
         /// the overlay is closed the setter runs as usual.
         /// </summary>
-        [Harmony.HarmonyPatch(typeof(UnityEngine.Screen), "lockCursor", Harmony.MethodType.Setter)]
+        [HarmonyLib.HarmonyPatch(typeof(UnityEngine.Screen), "lockCursor", HarmonyLib.MethodType.Setter)]
         private static class Screen_lockCursor_Patch
         {
             static bool Prefix(bool value)
