@@ -143,7 +143,7 @@ namespace TaiWuFamily
         /// One cell of a tree row. An id of -1 marks filler that shows str. fchild draws a bar
         /// above, chaos marks a repeat, and blood holds the root's parents for colouring.
         /// </summary>
-        public class E
+        public class TreeCell
         {
             public string str = "";
             public int id = -1;
@@ -153,7 +153,7 @@ namespace TaiWuFamily
             public bool child = false;
             public bool offspring = false;
         }
-        public List<List<E>> TreeList = new List<List<E>>();
+        public List<List<TreeCell>> TreeList = new List<List<TreeCell>>();
         /// <summary>
         /// These are the actors already expanded by TreeId.
         /// </summary>
@@ -406,7 +406,7 @@ namespace TaiWuFamily
                     LoggerTxt.Add("找到符合资格人数: " + strList2.Count);
                     foreach (var v in strList2)
                     {
-                        ShowActorInfo(new E { id = v });
+                        ShowActorInfo(new TreeCell { id = v });
                     }
                 }
                 else { LoggerTxt.Add("尚未载入存档"); }
@@ -552,7 +552,7 @@ namespace TaiWuFamily
         /// otherwise in LvColor[6] when it is in FamilyMap. It is bold for a child and size 10
         /// otherwise.
         /// </summary>
-        public string ActorInfo(E e)
+        public string ActorInfo(TreeCell e)
         {
             //名字颜色检测
             var f = checkBlood(e.id, e.blood);
@@ -582,7 +582,7 @@ namespace TaiWuFamily
             }
             return str;
         }
-        public void ShowActorInfo(E e)
+        public void ShowActorInfo(TreeCell e)
         {
             var strName = DateFile.instance.GetActorName(e.id, false, true);
             var strNameN = DateFile.instance.GetActorName(e.id, false ,false);
@@ -727,21 +727,21 @@ namespace TaiWuFamily
         {
             if (TreeList.Count <= y)
             {
-                TreeList.Add(new List<E>());
+                TreeList.Add(new List<TreeCell>());
             }
             var deep = checkDeep(id);
             var dy = Mathf.Max(GetDeepXMax(y, deep), x);
             for (var i = TreeList[y].Count; i < dy; i++)
             {
-                TreeList[y].Add(new E { str = brother ? "━━━━━━━━━━━━" : " " });
+                TreeList[y].Add(new TreeCell { str = brother ? "━━━━━━━━━━━━" : " " });
             }
             if (brother)
             {
-                TreeList[y].Add(new E { str = "━━━━━━━━━━━━" });
+                TreeList[y].Add(new TreeCell { str = "━━━━━━━━━━━━" });
             }
             // An actor met a second time is still drawn, marked chaos, but never expanded again.
             // This ends the recursion on repeated or cyclic links.
-            TreeList[y].Add(new E { id = id, fchild = fchild, blood = blood, chaos = checkedList.Contains(id), child = parent>0 ? isChildren(parent,id) : true});
+            TreeList[y].Add(new TreeCell { id = id, fchild = fchild, blood = blood, chaos = checkedList.Contains(id), child = parent>0 ? isChildren(parent,id) : true});
             // dy is recomputed after this cell is added, so the first child starts no further left
             // than anything already placed in the rows below.
             dy = Mathf.Max(GetDeepXMax(y, deep), x);
