@@ -141,7 +141,8 @@ namespace TaiWuFamily
 
         /// <summary>
         /// One cell of a tree row. An id of -1 marks filler that shows str. fchild draws a bar
-        /// above, chaos marks a repeat, and blood holds the root's parents for colouring.
+        /// above, repeated marks an actor already drawn, and blood holds the root's parents for
+        /// colouring.
         /// </summary>
         public class TreeCell
         {
@@ -149,7 +150,7 @@ namespace TaiWuFamily
             public int id = -1;
             public bool fchild = false;
             public Blood blood = null;
-            public bool chaos = false;
+            public bool repeated = false;
             public bool child = false;
             public bool offspring = false;
         }
@@ -566,7 +567,7 @@ namespace TaiWuFamily
             str = e.child ? "<b>" + str + "</b>" : "<size=10>" + str + "</size>";
             str = f ? LvColor[2] + str + "</color>" : str;
             str = ((!f) && c) ? LvColor[6] + str + "</color>" : str;
-            if (!e.chaos)
+            if (!e.repeated)
             {
                 // The absolute value of field 20 in 1..9 picks LvColor[lv - 1] and anything else
                 // picks LvColor[8]. For example, -3 becomes 3 and picks LvColor[2].
@@ -739,9 +740,9 @@ namespace TaiWuFamily
             {
                 TreeList[y].Add(new TreeCell { str = "━━━━━━━━━━━━" });
             }
-            // An actor met a second time is still drawn, marked chaos, but never expanded again.
+            // An actor met a second time is still drawn, marked repeated, but never expanded again.
             // This ends the recursion on repeated or cyclic links.
-            TreeList[y].Add(new TreeCell { id = id, fchild = fchild, blood = blood, chaos = checkedList.Contains(id), child = parent>0 ? isChildren(parent,id) : true});
+            TreeList[y].Add(new TreeCell { id = id, fchild = fchild, blood = blood, repeated = checkedList.Contains(id), child = parent>0 ? isChildren(parent,id) : true});
             // dy is recomputed after this cell is added, so the first child starts no further left
             // than anything already placed in the rows below.
             dy = Mathf.Max(GetDeepXMax(y, deep), x);
