@@ -403,9 +403,9 @@ namespace TaiWuFamily
             {
                 if (DateFile.instance != null && DateFile.instance.actorsDate != null && DateFile.instance.actorsDate.ContainsKey(DateFile.instance.mianActorId))
                 {
-                    var strList2 = GetActorsByName(searchName);
-                    LoggerTxt.Add("找到符合资格人数: " + strList2.Count);
-                    foreach (var v in strList2)
+                    var actorIdList = GetActorsByName(searchName);
+                    LoggerTxt.Add("找到符合资格人数: " + actorIdList.Count);
+                    foreach (var v in actorIdList)
                     {
                         ShowActorInfo(new TreeCell { id = v });
                     }
@@ -479,14 +479,14 @@ namespace TaiWuFamily
         /// <summary>
         /// Passing false keeps FilterFamily, and the log is always cleared.
         /// </summary>
-        public void ClearData(bool a = true)
+        public void ClearData(bool clearFilterFamily = true)
         {
             TreeList.Clear();
             checkedList.Clear();
             checkedListArray.Clear();
             LoggerTxt.Clear();
             FamilyMap.Clear();
-            if (a)
+            if (clearFilterFamily)
             {
                 FilterFamily.Clear();
             }
@@ -541,11 +541,11 @@ namespace TaiWuFamily
             }
             return l;
         }
-        public static bool checkBlood(int id, Blood bloodId)
+        public static bool checkBlood(int id, Blood blood)
         {
             // Sharing either parent is enough, and a null blood gives false. Values are compared
             // exactly as GetLifeDate returns them.
-            return (bloodId != null && (bloodId.father == DateFile.instance.GetLifeDate(id, 601) || bloodId.mother == DateFile.instance.GetLifeDate(id, 602)));
+            return (blood != null && (blood.father == DateFile.instance.GetLifeDate(id, 601) || blood.mother == DateFile.instance.GetLifeDate(id, 602)));
         }
 
         /// <summary>
