@@ -518,10 +518,7 @@ namespace TaiWuFamily
         }
         public static Blood GetBlood(int id)
         {
-            Blood blood = new Blood { father = -1, mother = -1 };
-            blood.father = DateFile.instance.GetLifeDate(id, 601);
-            blood.mother = DateFile.instance.GetLifeDate(id, 602);
-            return blood;
+            return new Blood { father = DateFile.instance.GetLifeDate(id, 601), mother = DateFile.instance.GetLifeDate(id, 602) };
         }
         public static List<int> GetActorsByName(string name)
         {
@@ -629,8 +626,7 @@ namespace TaiWuFamily
             var lifeFadID = GetBlood(e.id).father;
             var lifeMotID = GetBlood(e.id).mother;
             var lifeFad = DateFile.instance.GetActorName(lifeFadID, false) + "(" + lifeFadID.ToString() + ") , " + DateFile.instance.GetActorName(lifeMotID, false) + "(" + lifeMotID.ToString() + ") ";
-            var str = "";
-            str = "ID: " + e.id + "  姓名: " + strName + "  "+(isLive ? "年龄: " : "享年: ")+ old.ToString() + "  从属: " + gangName + "  身份: " + gangLvName + "    " + posTxt + "\n";
+            var str = "ID: " + e.id + "  姓名: " + strName + "  "+(isLive ? "年龄: " : "享年: ")+ old.ToString() + "  从属: " + gangName + "  身份: " + gangLvName + "    " + posTxt + "\n";
             str += "血缘: " + lifeFad;
             str = fSocial.Length > 0 ? str + "\n亲父母: " + fSocial : str;
             str = mSocial.Length > 0 ? str + "\n义父母: " + mSocial : str;
@@ -680,8 +676,7 @@ namespace TaiWuFamily
         public List<int> TreeArray(int id, bool withAll = true)
         {
             TreeArrayId(id, withAll);
-            var updata = new List<int>(checkedListArray);
-            return updata;
+            return new List<int>(checkedListArray);
         }
         /// <summary>
         /// Depth-first walk that collects reachable ids into checkedListArray. The list is cleared
@@ -758,7 +753,7 @@ namespace TaiWuFamily
                         // index counts only the children accepted here. The first one gets the
                         // vertical bar above it, and later ones get a horizontal connector
                         // instead.
-                        TreeId(v, dy + index, y + 1, index == 0 ? true : false, index > 0 ? true : false, blood, id, withAll);
+                        TreeId(v, dy + index, y + 1, index == 0, index > 0, blood, id, withAll);
                         index++;
                     }
                 }
