@@ -599,9 +599,9 @@ namespace TaiWuFamily
             var gangName = DateFile.instance.GetGangDate(gangGroupId, 0);
             var gangLvName = DateFile.instance.presetGangGroupDateValue[genderGangId][gradeId];
             var actorPos = new List<int>(DateFile.instance.GetActorAtPlace(e.id));
-            // The '|'-split entry 2 is used when field 26 is non-zero and entry 0 otherwise. Field
-            // 26 also decides isLive, so the string needs at least three entries.
-            var posTxt = string.Format("{0}{1}-{2}{3}", DateFile.instance.massageDate[8010][3].Split('|')[int.Parse(DateFile.instance.GetActorDate(e.id, 26)) != 0 ? 2 : 0],
+            // The '|'-split entry 0 is used for the living and entry 2 for the dead, so the string
+            // needs at least three entries.
+            var posTxt = string.Format("{0}{1}-{2}{3}", DateFile.instance.massageDate[8010][3].Split('|')[isLive ? 0 : 2],
                             DateFile.instance.partWorldMapDate[actorPos[0]][0], DateFile.instance.GetNewMapDate(actorPos[0], actorPos[1], 98),
                             DateFile.instance.GetNewMapDate(actorPos[0], actorPos[1], 0)
                             );
